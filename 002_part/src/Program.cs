@@ -11,6 +11,8 @@ internal static class Native
 
 internal class Program
 {
+    static int Main(string[] args) => Run(args);
+
     static int Run(string[] args)
     {
         var silent = args.Any(a => a.Equals("/S", StringComparison.OrdinalIgnoreCase));

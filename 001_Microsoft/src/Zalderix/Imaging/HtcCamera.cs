@@ -396,8 +396,6 @@ namespace Zalderix.Imaging
 
     }
 
-	public delegate void CameraEventHandler(object sender, CameraEventArgs e);
-
 	/// <summary>
 	/// Path is set for File captures and Data for Data captures, and the other keeps its default.
 	/// </summary>

@@ -16,7 +16,7 @@ namespace Microsoft.Research.GaltaLix.Aura
         public static RegistryKey appRegistryKey = Registry.CurrentUser.CreateSubKey(APP_REGISTRY_KEY); // opens registry "folder"
         public static bool isPPC = PlatformDetector.GetPlatform() == Platform.PocketPC;
 
-        public static string currentPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+        public static string currentPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         public static bool showFailedScanHelp = true;
 
         public static readonly string NO_RESOLVER_FILE = "[Unknown]";

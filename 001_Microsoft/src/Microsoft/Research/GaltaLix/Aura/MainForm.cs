@@ -78,7 +78,8 @@ namespace Microsoft.Research.GaltaLix.Aura
 				if(DialogResult.OK != eula.ShowDialog())
 				{
 					// Form setup stops here and does not go on to the header width fix.
-					this.Close();
+					// The close waits until the form is shown: Mono fails on a close while showing.
+					this.BeginInvoke(new MethodInvoker(this.Close));
 					return;
 				}
 				Global.appRegistryKey.SetValue("EULA", 1);

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Research.GaltaLix.Aura;
+
+namespace Aura.Tests
+{
+	/// <summary>
+	/// Runs the app's forms in this process as the program does: on a UI thread, from the state
+	/// that agreeing to the EULA leaves, answering the dialogs that open in turn.
+	/// </summary>
+	static class Device
+	{
+		public static string AppDir => Global.currentPath;
+		public static string History => Path.Combine(AppDir, "history.txt");
+
+		/// <summary>
+		/// Clears the app's settings and history; agreed says whether the EULA was accepted.
+		/// </summary>
+		public static void Reset(bool agreed = true)
+		{
+			var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Global.APP_REGISTRY_KEY);
+			foreach (var name in key.GetValueNames()) key.DeleteValue(name);
+			if (agreed) key.SetValue("EULA", 1);
+			File.Delete(History);
+			Global.showFailedScanHelp = true;
+		}
+
+		/// <summary>
+		/// Writes a history of unresolved items, oldest first, one minute apart.
+		/// </summary>
+		public static void Seed(params string[] codes)
+		{
+			var time = DateTime.Now.AddHours(-1);
+			File.WriteAllLines(History, codes.Select((c, i) => c + "|" + time.AddMinutes(i).ToFileTime() + "|<Scanned Item>"));
+		}
+
+		/// <summary>
+		/// Runs action on a UI thread. Each dialog that opens meanwhile takes the next reply: a
+		/// DialogResult closes a message box with it, an Action&lt;Form&gt; works the form. Returns
+		/// the texts of the message boxes shown.
+		/// </summary>
+		public static List<string> Run(Action action, params object[] replies)
+		{
+			var shown = new List<string>();
+			var queue = new Queue<object>(replies);
+			Exception error = null;
+			var thread = new Thread(() =>
+			{
+				var handled = new HashSet<Form>();
+				var timer = new System.Windows.Forms.Timer { Interval = 100 };
+				timer.Tick += (s, e) =>
+				{
+					foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+					{
+						if (!form.Modal || !form.Visible || handled.Contains(form)) continue;
+						handled.Add(form);
+						var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
+						if (text != null) shown.Add(text);
+						var reply = queue.Count > 0 ? queue.Dequeue() : null;
+						if (reply is Action<Form> work) work(form);
+						else if (reply is DialogResult result) form.DialogResult = result;
+						else { shown.Add("unexpected: " + (text ?? form.Text)); form.DialogResult = DialogResult.Cancel; }
+						return;
+					}
+				};
+				timer.Start();
+				try { action(); }
+				catch (Exception e) { error = e; }
+				timer.Dispose();
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			if (!thread.Join(120000)) throw new TimeoutException("the UI did not finish");
+			if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+			if (queue.Count > 0) shown.Add("unused replies: " + queue.Count);
+			return shown;
+		}
+
+		public static T Get<T>(object owner, string field) =>
+			(T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+		/// <summary>
+		/// Chooses the menu item held in the form's field, as the user does.
+		/// </summary>
+		public static void Click(Form form, string menuItem)
+		{
+			Get<MenuItem>(form, menuItem).PerformClick();
+			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Types text into the Code field and presses Enter.
+		/// </summary>
+		public static void Type(MainForm form, string text)
+		{
+			var code = Get<TextBox>(form, "textCode");
+			code.Text = text;
+			typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(code, new object[] { new KeyPressEventArgs('\r') });
+			Application.DoEvents();
+		}
+
+		public static ListView List(MainForm form) => Get<ListView>(form, "lvScannedItems");
+
+		public static MainForm Start()
+		{
+			var form = new MainForm();
+			form.Show();
+			Application.DoEvents();
+			return form;
+		}
+	}
+}
