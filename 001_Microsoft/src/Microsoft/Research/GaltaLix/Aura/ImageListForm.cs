@@ -19,6 +19,8 @@ namespace Microsoft.Research.GaltaLix.Aura
 		private String currentPath;
 		private System.Windows.Forms.ColumnHeader columnHeader1;
 		private String file;
+		// The device's separator is a backslash; this machine's may differ.
+		private static readonly String separator = System.IO.Path.DirectorySeparatorChar.ToString();
 
 		#region Construtor
 
@@ -37,10 +39,10 @@ namespace Microsoft.Research.GaltaLix.Aura
 			// Initialize
 			//
 			currentPath = startPath;
-			// A trailing backslash is required, because entries are appended straight onto it and
+			// A trailing separator is required, because entries are appended straight onto it and
 			// going up searches back from the second-to-last character.
-			if(!currentPath.EndsWith("\\"))
-				currentPath += "\\";
+			if(!currentPath.EndsWith(separator))
+				currentPath += separator;
 			DoSizeControls(false);
 			// This first scan can already set DialogResult to OK if a fresh image is found.
 			refreshMenuItem_Click(null,null);
@@ -173,17 +175,17 @@ namespace Microsoft.Research.GaltaLix.Aura
 					int selectedIndex = imageListView.SelectedIndices[0];
 					string itemText = imageListView.Items[selectedIndex].Text;
 
-					// Going up searches for the backslash before the trailing one, so \A\B\
+					// Going up searches for the separator before the trailing one, so \A\B\
 					// becomes \A\.
 					if(itemText == @"..\")
 					{
 						// Go back one level
-						int lastIndex = currentPath.LastIndexOf(@"\", currentPath.Length -2);
+						int lastIndex = currentPath.LastIndexOf(separator, currentPath.Length -2);
 						currentPath = currentPath.Substring(0,lastIndex +1);
 						refreshMenuItem_Click(null,null);
 
 					}
-					else if(itemText.EndsWith(@"\"))
+					else if(itemText.EndsWith(separator))
 					{
 						// Its a directory, so traverse one level deeper
 						currentPath += itemText;
@@ -244,7 +246,7 @@ namespace Microsoft.Research.GaltaLix.Aura
 			directoryInfoCollection.Sort(new SortDirectoryInfoByName());
 
 			foreach(Object o in directoryInfoCollection)
-				imageListView.Items.Add(new ListViewItem(((DirectoryInfo)o).Name + @"\"));
+				imageListView.Items.Add(new ListViewItem(((DirectoryInfo)o).Name + separator));
 
             System.Windows.Forms.Cursor.Current = Cursors.Default;
 
@@ -261,7 +263,7 @@ namespace Microsoft.Research.GaltaLix.Aura
 			}
 
             // Otherwise focus an entry and finish the list
-			int indexToFocus = label1.Text.Equals(@"\")? 0 : ((imageListView.Items.Count > 1)? 1 : 0);
+			int indexToFocus = label1.Text.Equals(separator)? 0 : ((imageListView.Items.Count > 1)? 1 : 0);
 			imageListView.Items[indexToFocus].Focused = true;
 			imageListView.Items[indexToFocus].Selected = true;
 			imageListView.Focus();
