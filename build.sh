@@ -34,12 +34,13 @@ echo "built: out/app/AURA.exe, out/AURA-Setup.exe, out/stubs"
 
 if [ "$1" = test ]; then
 	# The tests build outside the stand-ins (NuGet must not go through the portal's proxy) and
-	# run with a home of their own, so the app's settings in the registry are theirs.
+	# run with a home of their own, so the app's settings in the registry are theirs, and a
+	# portal port of their own.
 	home=$(mktemp -d)
 	status=0
 	for project in tests/*/; do
 		dotnet build "$project" -nologo -v q
-		HOME=$home DOTNET_CLI_HOME=$HOME stubs/run dotnet test "$project" --no-build -nologo || status=1
+		HOME=$home DOTNET_CLI_HOME=$HOME AURA_PORTAL_PORT=18080 stubs/run dotnet test "$project" --no-build -nologo || status=1
 	done
 	rm -rf "$home"
 	exit $status

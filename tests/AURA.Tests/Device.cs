@@ -53,34 +53,43 @@ namespace Aura.Tests
 			var thread = new Thread(() =>
 			{
 				var handled = new HashSet<Form>();
-				var timer = new System.Windows.Forms.Timer { Interval = 100 };
-				timer.Tick += (s, e) =>
+				// Mono does not tick a timer again while its tick runs, so a dialog worked by a
+				// reply gets a timer of its own for the dialogs it opens.
+				System.Windows.Forms.Timer Watch()
 				{
-					foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+					var timer = new System.Windows.Forms.Timer { Interval = 100 };
+					timer.Tick += (s, e) =>
 					{
-						if (!form.Modal || !form.Visible || handled.Contains(form)) continue;
-						handled.Add(form);
-						var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
-						if (text != null) shown.Add(text);
-						var reply = queue.Count > 0 ? queue.Dequeue() : null;
-						if (reply is Action<Form> work) work(form);
-						else if (reply is DialogResult result) form.DialogResult = result;
-						else { shown.Add("unexpected: " + (text ?? form.Text)); form.DialogResult = DialogResult.Cancel; }
-						return;
-					}
-				};
-				timer.Start();
+						foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+						{
+							if (!form.Modal || !Shown(form) || handled.Contains(form)) continue;
+							handled.Add(form);
+							var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
+							if (text != null) shown.Add(text);
+							var reply = queue.Count > 0 ? queue.Dequeue() : null;
+							if (reply is Action<Form> work) using (Watch()) work(form);
+							else if (reply is DialogResult result) form.DialogResult = result;
+							else { shown.Add("unexpected: " + (text ?? form.Text)); form.DialogResult = DialogResult.Cancel; }
+							return;
+						}
+					};
+					timer.Start();
+					return timer;
+				}
+				var watch = Watch();
 				try { action(); }
 				catch (Exception e) { error = e; }
-				timer.Dispose();
+				watch.Dispose();
 			});
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
-			if (!thread.Join(120000)) throw new TimeoutException("the UI did not finish");
+			if (!thread.Join(40000)) throw new TimeoutException("the UI did not finish");
 			if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
 			if (queue.Count > 0) shown.Add("unused replies: " + queue.Count);
 			return shown;
 		}
+
+		static bool Shown(Form form) => (bool)typeof(Form).GetField("shown_raised", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
 		public static T Get<T>(object owner, string field) =>
 			(T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
@@ -90,7 +99,9 @@ namespace Aura.Tests
 		/// </summary>
 		public static void Click(Form form, string menuItem)
 		{
-			Get<MenuItem>(form, menuItem).PerformClick();
+			var item = Get<MenuItem>(form, menuItem);
+			if (!item.Enabled) throw new InvalidOperationException(menuItem + " is disabled");
+			item.PerformClick();
 			Application.DoEvents();
 		}
 
@@ -102,6 +113,31 @@ namespace Aura.Tests
 			var code = Get<TextBox>(form, "textCode");
 			code.Text = text;
 			typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(code, new object[] { new KeyPressEventArgs('\r') });
+			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Presses and releases a key on the control.
+		/// </summary>
+		public static void Key(Control control, Keys key)
+		{
+			foreach (var handler in new[] { "OnKeyDown", "OnKeyUp" })
+				typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new KeyEventArgs(key) });
+			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Clicks the control, as the user does.
+		/// </summary>
+		public static void Tap(Control control)
+		{
+			typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+			Application.DoEvents();
+		}
+
+		public static void Select(ListView list, int index)
+		{
+			foreach (ListViewItem item in list.Items) item.Selected = item.Index == index;
 			Application.DoEvents();
 		}
 

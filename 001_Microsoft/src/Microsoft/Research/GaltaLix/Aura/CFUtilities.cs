@@ -9,6 +9,7 @@ namespace Microsoft.Research.GaltaLix.Aura
 	/// <summary>
 	/// Subset of win32 API info for process routines
 	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
 	public sealed class ProcessInfo
 	{
 		#region Process fields

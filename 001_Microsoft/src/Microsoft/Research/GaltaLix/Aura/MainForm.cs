@@ -556,7 +556,8 @@ namespace Microsoft.Research.GaltaLix.Aura
 				frmUploadBatchPicker oPicker = new frmUploadBatchPicker(htURLMap, htUploadURLMap, htCodeMap);
 
 				DialogResult eDialogResult = oPicker.ShowDialog();
-				if(eDialogResult == DialogResult.Yes)
+				// The picker answers OK when the uploaded items are to be deleted.
+				if(eDialogResult == DialogResult.OK)
 				{
 					//Now, this is a bit tricky.  They may have picked a URL, such that some of the items we uploaded did not
 					//match.  So, take a look at what was returned and delete everything that doesn't match...
