@@ -5,7 +5,7 @@ namespace Microsoft.Win32;
 
 internal static class Registry
 {
-    public static readonly RegistryKey CurrentUser = new(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "registry", "HKEY_CURRENT_USER"));
+    public static readonly RegistryKey CurrentUser = new(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "registry", "HKEY_CURRENT_USER"));
 }
 
 internal sealed class RegistryKey(string path) : IDisposable
