@@ -5,7 +5,7 @@
 set -eo pipefail
 cd "$(dirname "$0")"
 
-packages=(mono-devel libgdiplus xvfb matchbox-window-manager gcc libc6-dev zip curl)
+packages=(mono-devel libgdiplus xvfb matchbox-window-manager gcc libc6-dev zip curl procps)
 missing=()
 for p in "${packages[@]}"; do
 	dpkg-query -W -f='${Status}' "$p" 2>/dev/null | grep -q "ok installed" || missing+=("$p")
