@@ -43,13 +43,15 @@ namespace Aura.Tests
 		/// <summary>
 		/// Runs action on a UI thread. Each dialog that opens meanwhile takes the next reply: a
 		/// DialogResult closes a message box with it, an Action&lt;Form&gt; works the form. Returns
-		/// the texts of the message boxes shown.
+		/// the texts of the message boxes shown; fails on a dialog without a reply, or a reply
+		/// without a dialog.
 		/// </summary>
 		public static List<string> Run(Action action, params object[] replies)
 		{
 			var shown = new List<string>();
 			var queue = new Queue<object>(replies);
 			Exception error = null;
+			string unexpected = null;
 			var thread = new Thread(() =>
 			{
 				var handled = new HashSet<Form>();
@@ -69,7 +71,7 @@ namespace Aura.Tests
 							var reply = queue.Count > 0 ? queue.Dequeue() : null;
 							if (reply is Action<Form> work) using (Watch()) work(form);
 							else if (reply is DialogResult result) form.DialogResult = result;
-							else { shown.Add("unexpected: " + (text ?? form.Text)); form.DialogResult = DialogResult.Cancel; }
+							else { unexpected = text ?? form.Text; form.DialogResult = DialogResult.Cancel; }
 							return;
 						}
 					};
@@ -85,7 +87,8 @@ namespace Aura.Tests
 			thread.Start();
 			if (!thread.Join(40000)) throw new TimeoutException("the UI did not finish");
 			if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
-			if (queue.Count > 0) shown.Add("unused replies: " + queue.Count);
+			if (unexpected != null) throw new InvalidOperationException("unexpected dialog: " + unexpected);
+			if (queue.Count > 0) throw new InvalidOperationException(queue.Count + " replies unused");
 			return shown;
 		}
 
