@@ -40,7 +40,7 @@ if [ "$1" = test ]; then
 	status=0
 	for project in tests/*/; do
 		dotnet build "$project" -nologo -v q
-		HOME=$home DOTNET_CLI_HOME=$HOME AURA_PORTAL_PORT=18080 stubs/run dotnet test "$project" --no-build -nologo || status=1
+		HOME=$home AURA_PORTAL_PORT=18080 stubs/run dotnet test "$project" --no-build -nologo || status=1
 	done
 	rm -rf "$home"
 	exit $status
