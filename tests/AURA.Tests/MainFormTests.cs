@@ -82,6 +82,24 @@ namespace Aura.Tests
 		}
 
 		[Fact]
+		public void TwoCodesTypedWithinOneSecondBothStayAndReload()
+		{
+			TurnOffAutoLookupAndAction();
+			Device.Run(() =>
+			{
+				var form = Device.Start();
+				while (DateTime.Now.Millisecond > 500) System.Threading.Thread.Sleep(10);
+				Device.Type(form, "11111111");
+				Device.Type(form, "22222222");
+				form.Close();
+				form = Device.Start();
+				Assert.Equal(new[] { "<Scanned Item>", "<Scanned Item>" }, Items(form));
+				form.Close();
+			});
+			Assert.Equal(new[] { "11111111", "22222222" }, File.ReadAllLines(Device.History).Select(l => l.Split('|')[0]));
+		}
+
+		[Fact]
 		public void DeleteSelectsTheNeighbourAndDeleteAllAsksFirst()
 		{
 			Device.Seed("c", "b", "a");

@@ -55,7 +55,6 @@ namespace Aura.Tests
 				var files = Device.Get<ListView>(dialog, "listFiles");
 				offered = Device.Get<ComboBox>(dialog, "cmbAvailableFiles").Items.Cast<string>().ToArray();
 				Device.Click(dialog, "mnuAddFile");
-				Device.Select(files, 1);
 				Device.Click(dialog, "mnuSelect");
 				Device.Key(files, Keys.Up);
 				Device.Click(dialog, "mnuSelect");

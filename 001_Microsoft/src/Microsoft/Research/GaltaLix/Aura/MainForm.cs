@@ -1355,6 +1355,8 @@ namespace Microsoft.Research.GaltaLix.Aura
 			// Three structures stay in step: htScannedItems maps Key to item, scannedItemsKeys
 			// holds the keys in list view order, and list view index 0 is the newest item. Every
 			// insert and remove must touch all three at the same index.
+			while(this.htScannedItems.ContainsKey(item.Key))
+				item.Scanned = item.Scanned.AddSeconds(1);
 			this.htScannedItems.Add(item.Key, item);
 			// The list view shows only the description; the code and scan time are looked up
 			// through the key at the same index.
@@ -1672,9 +1674,9 @@ namespace Microsoft.Research.GaltaLix.Aura
 			{
 				get 
 				{
-					// The key is the scan time to the second, such as "3/4/2010 10:15:07 AM", so
-					// two items scanned within the same second get the same key, and the hashtable
-					// needs unique keys.
+					// The key is the scan time to the second, such as "3/4/2010 10:15:07 AM"; the
+					// hashtable needs unique keys, so AddToHistory moves an item whose key is taken on
+					// to the next free second.
 					return this.Scanned.ToShortDateString()+" "+this.Scanned.ToLongTimeString();
 				}
 			}

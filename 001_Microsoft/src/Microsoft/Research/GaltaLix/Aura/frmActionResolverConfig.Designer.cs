@@ -127,6 +127,7 @@ namespace Microsoft.Research.GaltaLix.Aura
             this.listFiles.Font = new System.Drawing.Font("Nina", 9F, System.Drawing.FontStyle.Regular);
             this.listFiles.FullRowSelect = true;
             this.listFiles.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
+            this.listFiles.MultiSelect = false;
             this.listFiles.Location = new System.Drawing.Point(9, 21);
             this.listFiles.Size = new System.Drawing.Size(157, 105);
             this.listFiles.View = System.Windows.Forms.View.Details;
