@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Research.GaltaLix.Aura;
 using Xunit;
@@ -97,6 +98,23 @@ namespace Aura.Tests
 				form.Close();
 			});
 			Assert.Equal(new[] { "11111111", "22222222" }, File.ReadAllLines(Device.History).Select(l => l.Split('|')[0]));
+		}
+
+		[Fact]
+		public void CharacterPressedOnTheListAfterACodeStartsTheNextCode()
+		{
+			TurnOffAutoLookupAndAction();
+			Device.Run(() =>
+			{
+				var form = Device.Start();
+				Device.Type(form, "11111111");
+				typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Device.List(form), new object[] { new KeyPressEventArgs('2') });
+				Application.DoEvents();
+				var code = Device.Get<TextBox>(form, "textCode");
+				Assert.Equal("2", code.Text);
+				Assert.Equal(0, code.SelectionLength);
+				form.Close();
+			});
 		}
 
 		[Fact]

@@ -802,11 +802,11 @@ namespace Microsoft.Research.GaltaLix.Aura
 		{
 			// Characters above 0x1A, which excludes control codes such as Enter, are typed into
 			// the code field, so the user can start typing from the list.
+			this.textCode.Focus();
 			if(e.KeyChar > 0x1A)
 			{
 				this.textCode.SelectedText = e.KeyChar.ToString();
 			}
-			this.textCode.Focus();
 			e.Handled = true;
 		}
 
