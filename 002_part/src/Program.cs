@@ -19,7 +19,9 @@ internal class Program
         var uninstall = args.Any(a => a.Equals("/uninstall", StringComparison.OrdinalIgnoreCase));
         var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Programs", "AURA");
         var d = args.FirstOrDefault(a => a.StartsWith("/D=", StringComparison.OrdinalIgnoreCase));
-        if (d != null) dir = d[3..].Trim('"');
+        // The folder is kept as a full path without a trailing separator, as the checks below and
+        // the uninstall entry compare and record it.
+        if (d != null) dir = Path.TrimEndingDirectorySeparator(Path.GetFullPath(d[3..].Trim('"')));
         var startMenu = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "AURA.lnk");
         var desktop = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), "AURA.lnk");
 
@@ -29,7 +31,9 @@ internal class Program
         }
         catch (Exception e)
         {
-            Ask("AURA setup failed:\n\n" + e.Message, Native.MB_ICONERROR);
+            // A silent run shows no box, which would wait for a click.
+            if (silent) Console.Error.WriteLine("AURA setup failed: " + e.Message);
+            else Ask("AURA setup failed:\n\n" + e.Message, Native.MB_ICONERROR);
             return 1;
         }
 
@@ -38,12 +42,6 @@ internal class Program
             // Exit codes are 0 for success, 1 for failure and 2 for a cancel.
             if (!silent && Ask($"Install {"AURA"} {"2.2.0"}?\n\nLocation:\n{dir}", Native.MB_OKCANCEL | Native.MB_ICONQUESTION) != Native.IDOK)
                 return 2;
-
-            // Running copies are stopped before the folder is deleted, because their files would
-            // otherwise be locked.
-            StopRunning();
-            if (Directory.Exists(dir)) Directory.Delete(dir, true);
-            Directory.CreateDirectory(dir);
 
             var tmp = Path.Combine(Path.GetTempPath(), "aura-payload-" + Guid.NewGuid().ToString("N") + ".zip");
             try
@@ -55,7 +53,7 @@ internal class Program
                     self.ReadExactly(lenBytes);
                     var len = BitConverter.ToInt64(lenBytes);
                     // A zero, negative or oversized length means nothing is appended, so the
-                    // install stops before the folder is filled.
+                    // install stops before the folder is touched.
                     if (len <= 0 || len > self.Length - 8) throw new InvalidOperationException("Installer payload missing.");
                     // The file ends with the zip payload followed by an 8-byte little-endian
                     // length. For a 10,000,008-byte file whose trailer reads 4,000,000, the zip
@@ -74,6 +72,14 @@ internal class Program
                         rem -= r;
                     }
                 }
+                // Only a folder that is empty or holds an earlier install is replaced.
+                if (Directory.Exists(dir) && !File.Exists(Path.Combine(dir, "AURA.exe")) && Directory.EnumerateFileSystemEntries(dir).Any())
+                    throw new InvalidOperationException("The folder holds other files:\n" + dir);
+                // Running copies are stopped before the folder is deleted, because their files would
+                // otherwise be locked.
+                StopRunning();
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+                Directory.CreateDirectory(dir);
                 using var archive = ZipFile.OpenRead(tmp);
                 var destRoot = Path.GetFullPath(dir) + Path.DirectorySeparatorChar;
                 foreach (var entry in archive.Entries)
@@ -94,7 +100,7 @@ internal class Program
             finally { try { File.Delete(tmp); } catch { } }
 
             var setupTarget = Path.Combine(dir, "AURA-Setup.exe");
-            // The uninstall entry runs this copy, so it must live inside the folder that line 44
+            // The uninstall entry runs this copy, so it must live inside the folder that the install
             // recreates.
             CopyPayload(Environment.ProcessPath!, setupTarget);
             var exe = Path.Combine(dir, "AURA.exe");
@@ -148,7 +154,8 @@ internal class Program
                 {
                     // MainModule throws for processes that cannot be inspected; those are skipped
                     // by the catch.
-                    if (p.MainModule?.FileName?.StartsWith(dir, StringComparison.OrdinalIgnoreCase) == true)
+                    // The trailing separator keeps a sibling such as "AURA2" from matching.
+                    if (p.MainModule?.FileName?.StartsWith(dir + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) == true)
                     {
                         p.Kill();
                         p.WaitForExit(3000);

@@ -41,6 +41,7 @@ public sealed class SetupTests : IDisposable
     public void InstallAsksReplacesTheFolderAndLaunchesTheApp()
     {
         Directory.CreateDirectory(Folder);
+        File.WriteAllText(Path.Combine(Folder, "AURA.exe"), "old");
         File.WriteAllText(Path.Combine(Folder, "stale.txt"), "old");
         var (code, output) = Run(Setup, "y\ny\ny\n", "/D=" + Folder);
         Assert.Equal(0, code);
@@ -69,9 +70,11 @@ public sealed class SetupTests : IDisposable
     [Fact]
     public void SilentInstallAsksNothingAndUninstallRemovesWhatItRecorded()
     {
-        var (code, output) = Run(Setup, "", "/S", "/D=" + Folder);
+        var (code, output) = Run(Setup, "", "/S", "/D=../AURA/");
         Assert.Equal(0, code);
         Assert.Equal("", output);
+        Assert.True(File.Exists(Path.Combine(Folder, "AURA.exe")));
+        Assert.Equal(Folder, Value("InstallLocation"));
         Assert.True(File.Exists(Path.Combine(home, "Desktop", "AURA.lnk")));
 
         (code, output) = Run(Path.Combine(Folder, "AURA-Setup.exe"), "ok\n", "/uninstall", "/D=" + Path.Combine(home, "elsewhere"));
@@ -85,13 +88,21 @@ public sealed class SetupTests : IDisposable
     }
 
     [Fact]
-    public void CancelExitsTwoAndASetupWithoutPayloadExitsOne()
+    public void CancelExitsTwoAndAFailedInstallExitsOneAndKeepsTheFolder()
     {
         Assert.Equal(2, Run(Setup, "no\n", "/D=" + Folder).Code);
         Assert.False(Directory.Exists(Folder));
-        var (code, output) = Run(Path.Combine(Root, "out", "setup", "AURA-Setup"), "", "/S", "/D=" + Folder);
+        Directory.CreateDirectory(Folder);
+        File.WriteAllText(Path.Combine(Folder, "AURA.exe"), "old");
+        var (code, output) = Run(Path.Combine(Root, "out", "setup", "AURA-Setup"), "y\n", "/D=" + Folder);
         Assert.Equal(1, code);
         Assert.Contains("Installer payload missing.", output);
+        Assert.True(File.Exists(Path.Combine(Folder, "AURA.exe")));
+        File.Move(Path.Combine(Folder, "AURA.exe"), Path.Combine(Folder, "notes.txt"));
+        (code, output) = Run(Setup, "", "/S", "/D=" + Folder);
+        Assert.Equal(1, code);
+        Assert.Equal("", output);
+        Assert.Equal(["notes.txt"], Directory.GetFiles(Folder).Select(Path.GetFileName));
     }
 
     [Fact]
