@@ -194,8 +194,8 @@ namespace Aura.Tests
 			Device.Run(() => Assert.Equal(0, Device.List(Device.Start()).Items.Count));
 			Assert.False(File.Exists(Device.History));
 
-			File.WriteAllText(Device.History, "a|b\nkept|" + DateTime.Now.ToFileTime() + "|Pen\nx|1|2|3\n");
-			Device.Run(() => Assert.Equal(new[] { "Pen" }, Items(Device.Start())));
+			File.WriteAllText(Device.History, "a|b\nkept|" + DateTime.Now.ToFileTime() + "|Pen; blue; fine\nx|1|2|3\n");
+			Device.Run(() => Assert.Equal(new[] { "Pen; blue; fine" }, Items(Device.Start())));
 		}
 	}
 }

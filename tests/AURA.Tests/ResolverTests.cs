@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using Microsoft.Research.GaltaLix.Aura;
@@ -55,6 +56,9 @@ namespace Aura.Tests
 				var files = Device.Get<ListView>(dialog, "listFiles");
 				offered = Device.Get<ComboBox>(dialog, "cmbAvailableFiles").Items.Cast<string>().ToArray();
 				Device.Click(dialog, "mnuAddFile");
+				Device.Select(files, -1);
+				typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(files, new object[] { new KeyPressEventArgs('\r') });
+				Device.Select(files, 1);
 				Device.Click(dialog, "mnuSelect");
 				Device.Key(files, Keys.Up);
 				Device.Click(dialog, "mnuSelect");

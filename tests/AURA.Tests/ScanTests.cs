@@ -89,7 +89,8 @@ namespace Aura.Tests
 			Picture("a.jpg");
 			var qr = Path.Combine("sub", "qr.jpg");
 			Picture(qr, BarcodeFormat.QR_CODE, Link);
-			string[] top = null, sub = null;
+			var gone = Directory.CreateDirectory(Path.Combine(pictures, "gone"));
+			string[] top = null, sub = null, afterGone = null;
 			Device.Run(() =>
 			{
 				var form = Device.Start();
@@ -101,13 +102,17 @@ namespace Aura.Tests
 			}, (Action<Form>)(browser => Device.Click(browser, "menuItem2")), (Action<Form>)(browser =>
 			{
 				top = Entries(browser);
+				gone.Delete();
+				Choose(browser, "gone" + Path.DirectorySeparatorChar);
+				afterGone = Entries(browser);
 				Choose(browser, "sub" + Path.DirectorySeparatorChar);
 				sub = Entries(browser);
 				Choose(browser, @"..\");
 				Choose(browser, "sub" + Path.DirectorySeparatorChar);
 				Choose(browser, "qr.jpg");
 			}));
-			Assert.Equal(new[] { @"..\", "a.jpg", "sub" + Path.DirectorySeparatorChar }, top);
+			Assert.Equal(new[] { @"..\", "a.jpg", "gone" + Path.DirectorySeparatorChar, "sub" + Path.DirectorySeparatorChar }, top);
+			Assert.Equal(top, afterGone);
 			Assert.Equal(new[] { @"..\", "qr.jpg" }, sub);
 			Assert.True(File.Exists(Path.Combine(pictures, qr)));
 			Assert.Equal(Path.Combine(pictures, "sub") + Path.DirectorySeparatorChar, Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Global.APP_REGISTRY_KEY).GetValue("CurrentFolder"));

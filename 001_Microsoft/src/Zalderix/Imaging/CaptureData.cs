@@ -1,8 +1,12 @@
+using System.Runtime.InteropServices;
+
 namespace Zalderix.Imaging
 {
 	/// <summary>
-	/// Holds one capture result; every field starts at zero.
+	/// Holds one capture result; every field starts at zero. Its fields are in the reply's order,
+	/// as Marshal.PtrToStructure reads them.
 	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
 	internal class CaptureData
 	{
 		#region Members

@@ -5,6 +5,8 @@ using System.Runtime.InteropServices;
 namespace Zalderix.Imaging
 {
 
+// The first three fields are laid out as COPYDATASTRUCT, for pinning and for PtrToStructure.
+[StructLayout(LayoutKind.Sequential)]
 internal class CopyData : IDisposable
 {
     public int  dwData;         // Any value the sender chooses.  Perhaps its main window handle?

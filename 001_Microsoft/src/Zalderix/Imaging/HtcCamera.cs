@@ -164,6 +164,9 @@ namespace Zalderix.Imaging
 					// reading the parent's CaptureType.
 					_camConfig.CaptureType = _captureType = captureType;
 					_camConfig.Orientation = _orientation;
+					// The wizard has its copy once SendMessage returns, so an earlier request is unpinned.
+					if(_data != null)
+						_data.Dispose();
 					_data = new CopyData();
 					_data.dwData = 47000; // Send Camera Info
 					_data.cbData = 548; // (529 + 3) / 4) * 4) = 536 + 12 = 548
@@ -375,7 +378,9 @@ namespace Zalderix.Imaging
 				return trim.Trim('\0');
 			}
 			set{
-				byte[] charBuffer = Encoding.Unicode.GetBytes(value);
+				// The whole field is written, so no longer earlier folder is left after the new one.
+				byte[] charBuffer = new byte[520];
+				Encoding.Unicode.GetBytes(value, 0, value.Length, charBuffer, 0);
 				MarshalEx.WriteByteArray(_ptr, 28, charBuffer);
 			}
 		}

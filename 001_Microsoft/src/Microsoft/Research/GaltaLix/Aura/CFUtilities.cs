@@ -309,13 +309,14 @@ namespace Microsoft.Research.GaltaLix.Aura
 		public static string GetControlName(Control cntrl)
 		{
 			// Only fields declared on the parent's own type are searched. A control not held in
-			// such a field gets an empty name, so siblings like that share one key.
+			// such a field is named by its place among its siblings, so each keeps a key of its own.
 			FieldInfo [] fiChildren = cntrl.Parent.GetType().GetFields(BindingFlags.Public|BindingFlags.NonPublic|BindingFlags.Instance|BindingFlags.DeclaredOnly);
 			foreach ( FieldInfo fiChild in fiChildren )
 			{
 				// Matches fields whose direct base type lives in System.Windows.Forms. For
-				// example, a ListView field matches because its base is Control.
-				if ( fiChild.FieldType.BaseType.FullName.StartsWith("System.Windows.Forms.") )
+				// example, a ListView field matches because its base is Control. An interface,
+				// such as an IContainer field, has no base type.
+				if ( fiChild.FieldType.BaseType != null && fiChild.FieldType.BaseType.FullName.StartsWith("System.Windows.Forms.") )
 				{
 					// Child is a control, see if it's the instance we're processing. Type comparisons don't seem
 					// to work here, but an Equals comparison works OK
@@ -326,7 +327,7 @@ namespace Microsoft.Research.GaltaLix.Aura
 					}
 				}
 			}
-			return String.Empty;
+			return "#" + cntrl.Parent.Controls.IndexOf(cntrl);
 		}
 
 		private static void SnapshotControls(string sParent, Control cntrlTarget)
@@ -380,9 +381,10 @@ namespace Microsoft.Research.GaltaLix.Aura
 				// Get location, set, get size, set
 
 				string	sCurrName = String.Format("{0}.{1}", sCurrParent,CFUtilities.GetControlName(cntrlMe));
-				// A snapshot is required for every control. A control added after the form's first
-				// ResizeControls call has no entry.
+				// A control added after the form's first ResizeControls call has no entry, and it
+				// keeps its place and size.
 				CFUtilities.ControlCoordinates ccCurrent = (CFUtilities.ControlCoordinates)m_htControlCoordinates[sCurrName];
+				if ( ccCurrent == null ) continue;
 
 				cntrlMe.Left = (int)Math.Round( ccCurrent.Left * fMultWidthRatio, 0);
 				cntrlMe.Top = (int)Math.Round(ccCurrent.Top * fMultHeightRatio, 0);

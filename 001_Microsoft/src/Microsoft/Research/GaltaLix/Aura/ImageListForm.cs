@@ -168,6 +168,7 @@ namespace Microsoft.Research.GaltaLix.Aura
 
 		private void resolveMenuItem_Click(object sender, System.EventArgs e)
 		{
+			String previousPath = currentPath;
 			try
 			{
 				if(imageListView.SelectedIndices.Count > 0)
@@ -204,11 +205,19 @@ namespace Microsoft.Research.GaltaLix.Aura
 			catch(Exception exc)
 			{
 				String message = exc.Message;
+				// A folder that cannot be listed is not entered; the list still shows the last one.
+				currentPath = previousPath;
 			}
 		}
 
 		private void refreshMenuItem_Click(object sender, System.EventArgs e)
 		{
+			// Both lists are read first, so a folder that cannot be listed throws before the label
+			// and the list change.
+			// Get barcode image(s) in the selected folder
+			ArrayList fileInfoCollection = new ArrayList(new DirectoryInfo(currentPath).GetFileSystemInfos("*.jpg"));
+			// Get folder(s) in the selected folder path
+			ArrayList directoryInfoCollection = new ArrayList(new DirectoryInfo(currentPath).GetDirectories());
 			label1.Text = currentPath;
 			
 			imageListView.BeginUpdate();
@@ -219,8 +228,6 @@ namespace Microsoft.Research.GaltaLix.Aura
 
             System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
 
-			// Get barcode image(s) in the selected folder
-			ArrayList fileInfoCollection = new ArrayList(new DirectoryInfo(currentPath).GetFileSystemInfos("*.jpg"));
             // Files are listed before folders, and each group is sorted by name.
             fileInfoCollection.Sort(new SortFileSystemInfoByName());
 
@@ -241,8 +248,6 @@ namespace Microsoft.Research.GaltaLix.Aura
 				}
 			}
 
-			// Get folder(s) in the selected folder path
-			ArrayList directoryInfoCollection = new ArrayList(new DirectoryInfo(currentPath).GetDirectories());
 			directoryInfoCollection.Sort(new SortDirectoryInfoByName());
 
 			foreach(Object o in directoryInfoCollection)
@@ -259,13 +264,17 @@ namespace Microsoft.Research.GaltaLix.Aura
 				// Return the image selected
 				file = lastModifiedFile;
                 this.DialogResult = System.Windows.Forms.DialogResult.OK;
+                imageListView.EndUpdate();
                 return;
 			}
 
-            // Otherwise focus an entry and finish the list
+            // Otherwise focus an entry, if there is one, and finish the list
 			int indexToFocus = label1.Text.Equals(separator)? 0 : ((imageListView.Items.Count > 1)? 1 : 0);
-			imageListView.Items[indexToFocus].Focused = true;
-			imageListView.Items[indexToFocus].Selected = true;
+			if(imageListView.Items.Count > 0)
+			{
+				imageListView.Items[indexToFocus].Focused = true;
+				imageListView.Items[indexToFocus].Selected = true;
+			}
 			imageListView.Focus();
 			imageListView.EndUpdate();
 

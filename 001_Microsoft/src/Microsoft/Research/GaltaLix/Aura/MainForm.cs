@@ -998,8 +998,8 @@ namespace Microsoft.Research.GaltaLix.Aura
 			}
 			catch(Exception ex)
 			{
-				// Any failure, including an unreadable image, is ignored and the file is kept.
-				ex.ToString();
+				// Any failure, including an unreadable image, is shown and the file is kept.
+				MessageBox.Show(String.Format("The picture '{0}' could not be scanned: {1}", path, ex.Message), "AURA");
 			}
 		}
 
@@ -1139,7 +1139,10 @@ namespace Microsoft.Research.GaltaLix.Aura
 						HttpWebResponse oHttpWebResponse = (HttpWebResponse)((WebException)exception).Response;
 						// Only reads the error body; the text is not used.
 						if(oHttpWebResponse != null)
+						{
 							GetHttpResponseText(oHttpWebResponse);
+							oHttpWebResponse.Close();
+						}
 					}
 
 					//
@@ -1427,10 +1430,10 @@ namespace Microsoft.Research.GaltaLix.Aura
 					string line;
 					while((line = sr.ReadLine()) != null)
 					{
-						// A line that splits into exactly three parts on ';' is taken as the older
-						// format, and the whole file is deleted instead of loaded.
+						// A line without '|' that splits into exactly three parts on ';' is taken as
+						// the older format, and the whole file is deleted instead of loaded.
 						string [] parts = line.Split(new char[] { ';' });
-						if(parts != null && parts.Length == 3)
+						if(parts != null && parts.Length == 3 && line.IndexOf('|') < 0)
 						{
 							//
 							// Old history file, we'll ditch it...
@@ -1447,6 +1450,8 @@ namespace Microsoft.Research.GaltaLix.Aura
 							ScannedItem code = new ScannedItem(parts[0]);
 							code.Scanned = DateTime.FromFileTime(long.Parse(parts[1]));
 							code.Description = parts[2];
+							while(this.htScannedItems.ContainsKey(code.Key))
+								code.Scanned = code.Scanned.AddSeconds(1);
 							this.htScannedItems.Add(code.Key,code);
 							ListViewItem lvItem = new ListViewItem(code.Description);
 							this.scannedItemsKeys.Insert(0, code.Key);
@@ -1675,8 +1680,8 @@ namespace Microsoft.Research.GaltaLix.Aura
 				get 
 				{
 					// The key is the scan time to the second, such as "3/4/2010 10:15:07 AM"; the
-					// hashtable needs unique keys, so AddToHistory moves an item whose key is taken on
-					// to the next free second.
+					// hashtable needs unique keys, so AddToHistory and LoadHistory move an item whose key
+					// is taken on to the next free second.
 					return this.Scanned.ToShortDateString()+" "+this.Scanned.ToLongTimeString();
 				}
 			}

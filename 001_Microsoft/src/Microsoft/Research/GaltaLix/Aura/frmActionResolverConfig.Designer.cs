@@ -308,7 +308,8 @@ namespace Microsoft.Research.GaltaLix.Aura
 		{
 			if (e.KeyChar == 0xD)
 			{
-				if (listFiles.Items.Count > 1)
+				// Enter starts a move only on a selected row, and ends one at any time.
+				if (listFiles.Items.Count > 1 && (m_nSelectedIndex != -1 || listFiles.SelectedIndices.Count > 0))
 					DoSelect();
 			}
 		}
@@ -525,8 +526,9 @@ namespace Microsoft.Research.GaltaLix.Aura
 			if (Global.appRegistryKey != null)
 			{
 				string sNewValue = string.Empty;
+				// Trimmed, because a move that the close box ends still pads the moved name.
 				for (int i = 0; i < listFiles.Items.Count; i++)
-					sNewValue += (sNewValue != string.Empty ? "," : string.Empty) + listFiles.Items[i].Text;
+					sNewValue += (sNewValue != string.Empty ? "," : string.Empty) + listFiles.Items[i].Text.Trim();
 				Global.appRegistryKey.SetValue("ActionResolverFileList", sNewValue);
 			}
             

@@ -241,12 +241,15 @@ namespace Microsoft.Research.GaltaLix.Aura
       m_fInLandscapeMode = (Screen.PrimaryScreen.Bounds.Width > Screen.PrimaryScreen.Bounds.Height);
       // Both controls stay hidden until the paint has measured again. Paint restores them.
       lblMessage.Visible = vScrollBar.Visible = false;
-      Application.DoEvents();   // Prevent flicking...
+      // The text starts at its top again, and the scroll bar with it.
+      vScrollBar.Value = 0;
       lblMessage.Top = 0;
       if (m_fInLandscapeMode)
         lblMessage.Width = Screen.PrimaryScreen.Bounds.Width - 16;
       else
         lblMessage.Width = Screen.PrimaryScreen.Bounds.Width - vScrollBar.Width - lblMessage.Left - 1;
+      // A paint that runs here already measures with the new width.
+      Application.DoEvents();   // Prevent flicking...
     }
 
     private void frmMessageBoxPPC_KeyDown(object sender, KeyEventArgs e)
