@@ -378,7 +378,7 @@ namespace Zalderix.Imaging
 				return trim.Trim('\0');
 			}
 			set{
-				// The whole field is written, so no longer earlier folder is left after the new one.
+				// The whole field is written, so nothing of a longer earlier folder stays after the new one.
 				byte[] charBuffer = new byte[520];
 				Encoding.Unicode.GetBytes(value, 0, value.Length, charBuffer, 0);
 				MarshalEx.WriteByteArray(_ptr, 28, charBuffer);
